@@ -261,7 +261,7 @@ public class GameMgr : MonoSingleton<GameMgr>
                 DataMgr.policeOffset = 0f;
             }
 
-            if (Stc.comingCar != null && Stc.comingCar.state == CarState.Running)
+            if (Stc.comingCar != null && Stc.comingCar.state == Vehicle.State.Driving)
             {
                 // A running oncoming car speeds up and gets a second before the police car
                 // appears.

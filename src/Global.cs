@@ -55,5 +55,3 @@ public enum FadeGoal
 }
 
 public delegate void CallbackVoid();
-
-public delegate void OnCarItemClick(CarItem item);

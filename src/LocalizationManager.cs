@@ -14,7 +14,7 @@ public class LocalizationManager : MonoBehaviour
 
     private string missingTextString = "Localized text not found";
 
-    public string fileName = "enUS.json";
+    public string fileName = "enUS";
 
     // Init
     private void Awake()

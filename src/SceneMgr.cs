@@ -739,7 +739,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
                 Stc.comingCar.Create();
             }
 
-            if (Stc.comingCar.state != ComingCar.State.Inactive)
+            if (Stc.comingCar.state != ComingCar.State.Parked)
                 Stc.comingCar.Create(pos);
         }
     }
