@@ -44,7 +44,7 @@ public static class Host
             switch (w[0])
             {
                 case "wait":
-                    Frames(float.Parse(w[1], CultureInfo.InvariantCulture));
+                    Wait(float.Parse(w[1], CultureInfo.InvariantCulture));
                     break;
                 case "press":
                 case "release":
@@ -53,7 +53,7 @@ public static class Host
                     break;
                 case "hold":
                     EngineHost.SetTouch(true);
-                    Frames(float.Parse(w[1], CultureInfo.InvariantCulture));
+                    Wait(float.Parse(w[1], CultureInfo.InvariantCulture));
                     EngineHost.SetTouch(false);
                     Frames(1);
                     break;
@@ -71,12 +71,12 @@ public static class Host
         }
         catch (Exception e)
         {
-            error = (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).ToString();
+            error = e is TargetInvocationException && e.InnerException != null ? e.InnerException.ToString() : e.Message;
         }
-        return "> " + command + "\n" + (error != null ? "error: " + error + "\n" : "") + Screen();
+        return (error != null ? "error: " + error + "\n" : "") + Screen();
     }
 
-    public static void Frames(float seconds)
+    public static void Wait(float seconds)
     {
         Frames((int)Math.Round(seconds * FramesPerSecond));
     }
@@ -234,6 +234,13 @@ public static class Host
                     .Where(s => s != null && s.type == ParkingSpot.Type.Normal && !s.parked && s.transform.position.z > p.z).ToList();
                 sb.Append("; free spot ahead: left " + Closest(free.Where(s => s.transform.position.x < 0f), p.z)
                     + ", right " + Closest(free.Where(s => s.transform.position.x > 0f), p.z));
+            }
+        }
+        foreach (Vehicle v in new Vehicle[] { Stc.comingCar, Stc.policeCar })
+        {
+            if (v != null && v.gameObject.activeInHierarchy)
+            {
+                sb.Append("; " + (v == Stc.comingCar ? "oncoming car " : "police car ") + v.state + " z=" + F(v.transform.position.z) + " speed=" + F(v.speed));
             }
         }
         sb.AppendLine();

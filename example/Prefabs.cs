@@ -48,6 +48,7 @@ public static class Prefabs
         player.cacheable = false;
         PoliceCar policeCar = Prefab("PoliceCar").AddComponent<PoliceCar>();
         policeCar.cacheable = false;
+        policeCar.stopDistance = 6f;
         ScoreNumFX score = Fx<ScoreNumFX>("ScoreNumFX", 1f, GameFX.DestroyMethod.Disable);
         score.text = Scenes.Label(score.transform, "text");
         score.txt_Q = Scenes.Label(score.transform, "txt_Q");
@@ -140,6 +141,9 @@ public static class Prefabs
             env.spaceFillers = fillers;
             env.guidepost = i == 0;
             env.comingCarAllowed = i > 0;
+            // The first level always offers the revive video after a park.
+            env.showAdDrivingCount = i == 0 ? 1 : 3;
+            env.gameOverAdChance1 = i == 0 ? 1f : 0.3f;
             env.pumpCars = i == 0 ? "0,1,2,3,4" : "";
             EngineHost.RegisterAsset("Levels/" + env.name, env);
         }

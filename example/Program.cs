@@ -36,6 +36,7 @@ public static class Program
             }
             if (line.Length > 0 && !line.StartsWith("#"))
             {
+                Console.WriteLine("> " + line);
                 Console.Write(Host.Run(line));
             }
         }

@@ -61,4 +61,30 @@ public static class MoPubManager
         OnRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, "Reward", 1f);
         OnRewardedVideoClosedEvent?.Invoke(adUnitId);
     }
+
+    /// <summary>Drops every bound handler when the engine stand-in forgets its objects (EngineHost.Reset).</summary>
+    internal static void Clear()
+    {
+        OnSdkInitializedEvent = null;
+        OnAdLoadedEvent = null;
+        OnAdFailedEvent = null;
+        OnAdClickedEvent = null;
+        OnAdExpandedEvent = null;
+        OnAdCollapsedEvent = null;
+        OnInterstitialLoadedEvent = null;
+        OnInterstitialFailedEvent = null;
+        OnInterstitialShownEvent = null;
+        OnInterstitialClickedEvent = null;
+        OnInterstitialDismissedEvent = null;
+        OnInterstitialExpiredEvent = null;
+        OnRewardedVideoLoadedEvent = null;
+        OnRewardedVideoFailedEvent = null;
+        OnRewardedVideoExpiredEvent = null;
+        OnRewardedVideoShownEvent = null;
+        OnRewardedVideoClickedEvent = null;
+        OnRewardedVideoFailedToPlayEvent = null;
+        OnRewardedVideoReceivedRewardEvent = null;
+        OnRewardedVideoClosedEvent = null;
+        OnRewardedVideoLeavingApplicationEvent = null;
+    }
 }
