@@ -255,6 +255,11 @@ public class Player : Vehicle
     {
         StartPark(MonoSingleton<SceneMgr>.instance.GetClosestParkingSpot(transform.position));
         guided = true;
+
+        // The guide stops the car about 9 units before the spot: this drift brakes to a stop in it,
+        // reaching the kerb as it stops, so it keeps clear of the car parked before the spot.
+        brake = speed * speed / (2f * (targetSpot.transform.position.z - transform.position.z));
+        sideSpeed = DataMgr.roadWidth * brake / speed;
     }
 
     /// <summary>

@@ -138,7 +138,7 @@ public class RoadPiece : GameObj
     void Start()
     {
         var vehicles = MonoSingleton<SceneMgr>.instance.vehicles;
-        foreach (var vehicle in vehicles)
+        foreach (var vehicle in vehicles.ToArray())
         {
             if (vehicle.model.boxCollider != null)
             {
@@ -158,13 +158,13 @@ public class RoadPiece : GameObj
                         {
                             if (pos.x < 0)
                             {
-                                // Next free z on that side is the obstacle end plus the removed
-                                // car's half length.
-                                MonoSingleton<SceneMgr>.instance.lastLSidePos = transform.position.z + obstacleEnd + size.z;
+                                // Next free z on that side is at least the obstacle end plus the
+                                // removed car's half length.
+                                MonoSingleton<SceneMgr>.instance.lastLSidePos = Mathf.Max(MonoSingleton<SceneMgr>.instance.lastLSidePos, transform.position.z + obstacleEnd + size.z);
                             }
                             else
                             {
-                                MonoSingleton<SceneMgr>.instance.lastRSidePos = transform.position.z + obstacleEnd + size.z;
+                                MonoSingleton<SceneMgr>.instance.lastRSidePos = Mathf.Max(MonoSingleton<SceneMgr>.instance.lastRSidePos, transform.position.z + obstacleEnd + size.z);
                             }
 
                             vehicle.Kill();
