@@ -363,10 +363,5 @@ public static class Host
         {
             typeof(MonoSingleton<>).MakeGenericType(t).GetField("_instance", statics).SetValue(null, null);
         }
-        // The old ADManager's handlers stay bound to the SDK's static events otherwise.
-        foreach (FieldInfo f in typeof(MoPubManager).GetFields(statics).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-        {
-            f.SetValue(null, null);
-        }
     }
 }
