@@ -68,8 +68,6 @@ namespace UnityEngine
                 rt.anchoredPosition = srt.anchoredPosition;
                 rt.sizeDelta = srt.sizeDelta;
                 rt.anchorMin = srt.anchorMin;
-                rt.anchorMax = srt.anchorMax;
-                rt.pivot = srt.pivot;
             }
             var t = go.transform;
             t.localPosition = st.localPosition;

@@ -85,7 +85,6 @@ namespace UnityEngine
         public string defaultState;
         public List<StateSetting> states = new List<StateSetting>();
         public AnimatorUpdateMode updateMode;
-        public string lastTrigger;
         string current;
         float time;
         bool ended;
@@ -122,7 +121,6 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            lastTrigger = name;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)

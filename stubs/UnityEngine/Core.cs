@@ -114,11 +114,6 @@ namespace UnityEngine
             EngineHost.log(message == null ? "Null" : message.ToString());
         }
 
-        public static void LogWarning(object message)
-        {
-            Log(message);
-        }
-
         public static void LogError(object message)
         {
             Log(message);

@@ -75,11 +75,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, null, true, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, parent, false, Vector3.zero, Quaternion.identity);
-        }
-
         /// <summary>Takes effect at the end of the frame; until then the object still answers.</summary>
         public static void Destroy(Object obj)
         {
@@ -377,11 +372,6 @@ namespace UnityEngine
             {
                 routine.done = true;
             }
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopRoutines(this);
         }
 
         public void Invoke(string methodName, float time)

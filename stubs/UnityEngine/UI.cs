@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
+        public Color color = new Color(1f, 1f, 1f);
     }
 
     public class Text : Graphic
