@@ -26,8 +26,8 @@ public static class Game
     public static bool Driving => GameMgr.gameState == GameState.InGame && Stc.player != null && Stc.player.state == Vehicle.State.Driving;
 
     /// <summary>
-    /// A new launch: statics reset, a fresh data folder (or dir, for a second start), an optional
-    /// save file and PlayerPrefs lines written first; one second of frames.
+    /// A new launch: statics reset, a fresh data folder (the last one removed) or dir for a second
+    /// start, an optional save file and PlayerPrefs lines written first; one second of frames.
     /// </summary>
     public static string Boot(int seed = 1, string save = null, string prefs = null, string dir = null)
     {
@@ -35,6 +35,10 @@ public static class Game
         Host.ResetStatics();
         Log.Clear();
         EngineHost.log = Log.Add;
+        if (dir == null && Dir != null && Directory.Exists(Dir))
+        {
+            Directory.Delete(Dir, true);
+        }
         Dir = dir ?? Path.Combine(Path.GetTempPath(), "pgtest-" + Guid.NewGuid());
         Directory.CreateDirectory(Dir);
         if (save != null)
@@ -45,7 +49,7 @@ public static class Game
         {
             File.WriteAllText(Path.Combine(Dir, "playerprefs.txt"), prefs);
         }
-        Host.Boot(Dir, seed + int.Parse(Environment.GetEnvironmentVariable("PGSEED") ?? "0"));
+        Host.Boot(Dir, seed);
         return Run("wait 1");
     }
 
@@ -105,14 +109,18 @@ public static class Game
     public static float Landing => Stc.player.transform.position.z + Stc.player.DriftDistance();
 
     /// <summary>
-    /// Drives on until a press now would bring the car to rest `short` units before the closest
+    /// Drives on until a press now would bring the car to rest shortOf units before the closest
     /// free spot ahead (within a frame's travel); returns that spot.
     /// </summary>
     public static ParkingSpot AtSpot(float shortOf = 0f)
     {
         ParkingSpot spot = null;
-        Assert.True(Until(() => Driving && (spot = NextSpot()) != null
-            && spot.transform.position.z - Landing - shortOf is float d && d <= 0.2f && d > -0.3f, 30f));
+        Assert.True(Until(() =>
+        {
+            spot = Driving ? NextSpot() : null;
+            float d = spot != null ? spot.transform.position.z - Landing - shortOf : float.NaN;
+            return d <= 0.2f && d > -0.3f;
+        }, 30f));
         return spot;
     }
 

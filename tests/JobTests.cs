@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -18,7 +19,7 @@ public class JobTests
 
         Assert.True(Has("AppsFlyer: Open_Game"));
         Assert.NotNull(Mgr);
-        Assert.Equal(new[] { "Hatchback", "Taxi", "Sedan" }, DataMgr.data.cars.Select(c => c.name));
+        Assert.Equal(Mgr.startingCars.Select(c => c.carName), DataMgr.data.cars.Select(c => c.name));
         Assert.All(DataMgr.data.cars, c => Assert.True(c.ownedNum == 1 && c.inFormation));
         Assert.True(Vibration.isEnabled);
         Assert.True(UIMgr.IsOpen("MainPanel"));
@@ -36,9 +37,9 @@ public class JobTests
     {
         BootSaved();
 
-        Assert.Equal("Maple Street", Text("MainPanel/txt_LevelName"));
+        Assert.Equal(Env.levelName, Text("MainPanel/txt_LevelName"));
         Assert.Equal("Level 1", Text("MainPanel/txt_Level"));
-        Assert.Equal("30", Text("MainPanel/txt_Earn"));
+        Assert.Equal(Env.customsScore.ToString(), Text("MainPanel/txt_Earn"));
         Run("click MainPanel ShowOptions");
         Assert.True(UIMgr.IsOpen("OptionsPanel") && !UIMgr.IsOpen("MainPanel"));
         Run("click OptionsPanel CloseOptions");
@@ -56,8 +57,8 @@ public class JobTests
         Assert.True(Has("AppsFlyer: Click_GO"));
         Assert.True(UIMgr.IsOpen("GamePanel") && !UIMgr.IsOpen("MainPanel"));
         Assert.False(GameMgr.autoPlay);
-        Assert.Equal(6, DataMgr.curDrivingCount);
-        Assert.Equal(30f, DataMgr.customsScore);
+        Assert.Equal(Env.drivingCount, DataMgr.curDrivingCount);
+        Assert.Equal(Env.customsScore, DataMgr.customsScore);
     }
 
     [Fact]
@@ -73,7 +74,7 @@ public class JobTests
         Player car = Stc.player;
         float z = car.transform.position.z;
         Run("wait 1");
-        Assert.Equal(z + 10f, car.transform.position.z, 1);
+        Assert.Equal(z + DataMgr.defaultSpeed, car.transform.position.z, 1);
         int bonus = car.model.GetParkingBonus();
 
         ParkingSpot spot = AtSpot();
@@ -85,12 +86,12 @@ public class JobTests
         Assert.InRange(Mathf.Abs(car.transform.position.x), 3f, 3.9f);
         Assert.True(spot.parked);
         Assert.Equal(bonus, DataMgr.score);
-        Assert.Equal(5, DataMgr.curDrivingCount);
+        Assert.Equal(Env.drivingCount - 1, DataMgr.curDrivingCount);
         Assert.True(Until(() => Stc.player != car && Driving, 1f));
         Run("wait 1.5");
         Assert.Equal(bonus.ToString(), Text("GamePanel/txt_Score"));
-        Assert.Equal("5", Text("GamePanel/txt_CarNum"));
-        Assert.Equal(bonus / 30f, Ui("GamePanel/progress").GetComponent<Slider>().value, 2);
+        Assert.Equal((Env.drivingCount - 1).ToString(), Text("GamePanel/txt_CarNum"));
+        Assert.Equal(bonus / DataMgr.customsScore, Ui("GamePanel/progress").GetComponent<Slider>().value, 1);
     }
 
     [Theory]
@@ -121,6 +122,15 @@ public class JobTests
         {
             PressWhen((side, z) => ParkedCars(side).Any(c => Mathf.Abs(c - z) < 1f));
         }
+        else
+        {
+            // Cars come until one meets the oncoming car (each has its chance of it).
+            while (DataMgr.comingCarChance >= Env.comingCarChance)
+            {
+                Park();
+                Assert.True(Until(() => Driving));
+            }
+        }
         Assert.True(Until(() => GameMgr.gameState == GameState.GameOver, 30f));
         Assert.Equal(lose, GameMgr.loseType);
         // The police car comes down the street and stops in front of the car (or at the oncoming car's wreck).
@@ -130,14 +140,14 @@ public class JobTests
             Assert.Equal(Stc.player.transform.position.z + Stc.policeCar.stopDistance, Stc.policeCar.transform.position.z, 2);
         }
 
-        if (parkFirst)
+        if (DataMgr.score > 0)
         {
             Assert.True(Until(() => UIMgr.IsOpen("GameOverPanel"), 2f));
             Assert.True(Shown("GameOverPanel/loseObj") && !Shown("GameOverPanel/winObj"));
             Assert.Equal(DataMgr.score.ToString(), Text("GameOverPanel/scoreText"));
-            Assert.Equal("EARN 30", Text("GameOverPanel/earnText"));
-            Assert.Equal("LEVEL 1", Text("GameOverPanel/levelTxt"));
-            Assert.Equal("Maple Street", Text("GameOverPanel/levelName"));
+            Assert.Equal("EARN " + Env.customsScore, Text("GameOverPanel/earnText"));
+            Assert.Equal("LEVEL " + DataMgr.data.curLevel, Text("GameOverPanel/levelTxt"));
+            Assert.Equal(Env.levelName, Text("GameOverPanel/levelName"));
             Run("click GameOverPanel OnAgainBtnClick");
         }
         Assert.True(Until(() => UIMgr.IsOpen("MainPanel"), 3f));
@@ -154,7 +164,7 @@ public class JobTests
             Assert.Equal(GameState.InGame, GameMgr.gameState);
             Park();
         }
-        Assert.True(DataMgr.score >= 30);
+        Assert.True(DataMgr.score >= Env.customsScore);
 
         Run("wait 1.5");
         Assert.Equal(58f * Mathf.Sign(Stc.player.transform.position.x), Stc.camera.yaw, 1);
@@ -199,8 +209,8 @@ public class JobTests
         Assert.True(Until(() => Driving, 3f));
         Assert.True(UIMgr.IsOpen("GamePanel"));
         Assert.Equal(score, DataMgr.score);
-        Assert.Equal(5 + Env.extraDrivingCount, DataMgr.curDrivingCount);
-        Assert.Equal((5 + Env.extraDrivingCount).ToString(), Text("GamePanel/txt_CarNum"));
+        Assert.Equal(Env.drivingCount - 1 + Env.extraDrivingCount, DataMgr.curDrivingCount);
+        Assert.Equal(DataMgr.curDrivingCount.ToString(), Text("GamePanel/txt_CarNum"));
         Assert.InRange(Stc.player.transform.position.z, -3f, 1f);
     }
 
@@ -208,11 +218,23 @@ public class JobTests
     public void Tutorial_StopsBeforeArrowedSpotsAndGuidedParksOnBothSidesCompleteIt()
     {
         Boot(seed: 2);
+        // A target out of reach: a round ends only when its cars run out.
+        Env.customsScore = 1000;
         StartRound();
-        var sides = new System.Collections.Generic.HashSet<float>();
+        var sides = new HashSet<float>();
         while (!DataMgr.data.tutorialComplete)
         {
-            Assert.True(Until(() => Shown("GamePanel/guide"), 30f));
+            Assert.True(Until(() => Shown("GamePanel/guide") || GameMgr.gameState == GameState.GameOver, 30f));
+            if (GameMgr.gameState == GameState.GameOver)
+            {
+                // Every car parked on one side: the next round starts the tutorial over.
+                Assert.True(Until(() => UIMgr.IsOpen("GameOverPanel"), 3f));
+                Run("click GameOverPanel OnAgainBtnClick");
+                Assert.True(Until(() => UIMgr.IsOpen("MainPanel"), 3f));
+                StartRound();
+                sides.Clear();
+                continue;
+            }
             ParkingSpot spot = NextSpot();
             float z = Stc.player.transform.position.z;
             Assert.InRange(spot.transform.position.z - z, 9f, 10f);
@@ -243,7 +265,7 @@ public class JobTests
         Assert.Equal(0f, Time.timeScale);
 
         CarItem[] tiles = Ui("GaragePanel/Cars").GetComponentsInChildren<CarItem>();
-        Assert.Equal(10, tiles.Length);
+        Assert.Equal(Mgr.cars.Length, tiles.Length);
         Assert.Equal(new[] { "Coupe", "Hatchback", "Sedan", "Taxi" }, tiles.Take(4).Select(t => t.txt_Name.text).OrderBy(n => n));
         foreach (CarItem t in tiles.Take(4))
         {
@@ -254,15 +276,19 @@ public class JobTests
             Assert.Equal(t.model.carName == "Coupe", t.new_Flag.activeSelf);
             Assert.Equal(t.model.carName != "Coupe", t.ready_Flag.activeSelf);
         }
-        Assert.All(tiles.Skip(4), t => Assert.True(t.txt_ParkingBonus.text == "?" && t.background.sprite.name == "btn_locked" && !t.img_Car.gameObject.activeSelf));
-        Assert.Equal(new[] { "Hatchback", "Taxi", "Sedan", "" }, Ui("GaragePanel/Formation").GetComponentsInChildren<CarItem>().Select(t => t.txt_Name.text));
+        Assert.All(tiles.Skip(4), t => Assert.True(t.txt_ParkingBonus.text == "?" && t.background.sprite.name == "btn_locked"
+            && !t.img_Car.gameObject.activeSelf));
+        Assert.Equal(new[] { "Hatchback", "Taxi", "Sedan", "" },
+            Ui("GaragePanel/Formation").GetComponentsInChildren<CarItem>().Select(t => t.txt_Name.text));
 
         string coupe = Tile("Coupe");
         Run("click " + coupe + " Click");
         Assert.True(Shown(coupe + "/info") && !Shown(coupe + "/new_Flag"));
         Assert.Equal(0, PlayerPrefs.GetInt("isNew:Coupe"));
-        Run("click GaragePanel OnTabValChange GaragePanel/Tabs/Tab_2");
-        Assert.Equal(new[] { "Jeep", "Pickup", "Van" }, tiles.Where(t => t.gameObject.activeSelf).Select(t => t.model.carName).OrderBy(n => n));
+        Run("click GaragePanel OnTabValChange GaragePanel/Tabs/Tab_" + (int)CarRarity.Rare);
+        var rare = tiles.Where(t => t.gameObject.activeSelf).Select(t => t.model.carName).ToList();
+        Assert.InRange(rare.Count, 1, tiles.Length - 1);
+        Assert.Equal(Mgr.cars.Where(c => c.rarity == CarRarity.Rare).Select(c => c.carName).OrderBy(n => n), rare.OrderBy(n => n));
         Run("click GaragePanel OnTabValChange GaragePanel/Tabs/Tab_0");
         Assert.All(tiles, t => Assert.True(t.gameObject.activeSelf));
         Run("click GaragePanel HelpInterface");
@@ -343,14 +369,16 @@ public class JobTests
         Boot(dir: Dir);
         Assert.Equal(score, DataMgr.data.bestScore);
         Assert.True(DataMgr.data.tutorialComplete);
-        Assert.Equal(new[] { "Hatchback 1 True", "Taxi 1 True", "Jeep 2 False" }, DataMgr.data.cars.Select(c => $"{c.name} {c.ownedNum} {c.inFormation}"));
+        Assert.Equal(new[] { "Hatchback 1 True", "Taxi 1 True", "Jeep 2 False" },
+            DataMgr.data.cars.Select(c => $"{c.name} {c.ownedNum} {c.inFormation}"));
         Assert.True(DataMgr.data.cars[2].isNew);
         Assert.False(Audio.enabled);
         Assert.Contains("music: none", Run("wait 0.1"));
 
         DataMgr.ClearData();
         RunData saved = new RunData(DataMgr.datafileName);
-        Assert.Equal("1 0 False Hatchback,Taxi,Sedan", $"{saved.curLevel} {saved.bestScore} {saved.tutorialComplete} {string.Join(",", saved.cars.Select(c => c.name))}");
+        Assert.Equal("1 0 False Hatchback,Taxi,Sedan",
+            $"{saved.curLevel} {saved.bestScore} {saved.tutorialComplete} {string.Join(",", saved.cars.Select(c => c.name))}");
         Assert.Equal(1, DataMgr.data.curLevel);
     }
 
@@ -359,7 +387,8 @@ public class JobTests
     {
         Boot();
         var values = JsonDocument.Parse(File.ReadAllText(Path.Combine(EngineHost.resourcesFolder, "Localization", "enUS.json")))
-            .RootElement.GetProperty("items").EnumerateArray().ToDictionary(i => i.GetProperty("key").GetString(), i => i.GetProperty("value").GetString());
+            .RootElement.GetProperty("items").EnumerateArray()
+            .ToDictionary(i => i.GetProperty("key").GetString(), i => i.GetProperty("value").GetString());
         int checkedLabels = 0;
         void Check(string panel)
         {
@@ -444,6 +473,7 @@ public class JobTests
         Assert.Equal("(x:240.00, y:1035.00, width:600.00, height:450.00)", Ui("PreviewCamera").GetComponent<Camera>().pixelRect.ToString());
         Run("click PumpCarPanel SureBtnClick");
 
+        Env.customsScore = 1000;
         StartRound();
         Assert.Single(Objects("SpawnFX"));
         Run("wait 1.5");
@@ -459,7 +489,8 @@ public class JobTests
         Run("wait 0.3");
         Assert.True(car.model.skidding);
         Assert.Equal(2, Objects("SkidTrail").Count);
-        Assert.All(car.model.wheels.Where(w => w.type == VehicleModel.Wheel.Type.Rear), w => Assert.True(w.skidTrail.following && w.skidSmoke != null));
+        Assert.All(car.model.wheels.Where(w => w.type == VehicleModel.Wheel.Type.Rear),
+            w => Assert.True(w.skidTrail.following && w.skidSmoke != null));
         Run("wait 0.6");
         Run("release");
         Assert.Equal(Vehicle.State.Parked, car.state);

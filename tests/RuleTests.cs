@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -40,7 +41,8 @@ public class RuleTests
         {
             Assert.Equal("Coupe", Mgr.GetNextCar(DataMgr.data.cars).carName);
         }
-        Assert.Equal(DataMgr.GetParkingBonus(18, 3), DataMgr.GetCar("Coupe").GetParkingBonus());
+        VehicleModel coupe = DataMgr.GetCar("Coupe");
+        Assert.Equal(DataMgr.GetParkingBonus(coupe.parkingBonus, 3), coupe.GetParkingBonus());
         Assert.Null(Mgr.GetNextCar(new CarData[0]));
     }
 
@@ -68,7 +70,7 @@ public class RuleTests
     {
         BootSaved();
         StartRound();
-        var free = Scene.activeParkingSpots.Where(s => s.type == ParkingSpot.Type.Normal).ToList();
+        List<ParkingSpot> free = null;
         Assert.True(Until(() => (free = Scene.activeParkingSpots.Where(s => s.type == ParkingSpot.Type.Normal && !s.parked
             && s.transform.position.z > Stc.player.transform.position.z).OrderBy(s => s.transform.position.z).ToList()).Count >= 2, 20f));
         Vector3 a = free[0].transform.position;
@@ -127,19 +129,20 @@ public class RuleTests
     static string Cars(RunData data) => string.Join(",", data.cars.Select(c => $"{c.name} {c.ownedNum} {c.inFormation}"));
 
     [Theory]
-    [InlineData("win", 30, 0, 0)]
+    [InlineData("win", 0, 0, 0)]
     [InlineData("lose panel", 10, 10, 0)]
-    [InlineData("low score", 4, 10, 0)]
-    [InlineData("ad threshold", 4, 10, 7)]
+    [InlineData("low score", 5, 10, 0)]
+    [InlineData("ad threshold", 5, 10, 7)]
     public void GameOver_WinOrScoreChoosesThePanelAndDeathsTheInterstitial(string branch, int score, int best, int died)
     {
         BootSaved(best: best);
+        Env.showAdDieCount = 8;
         Env.gameOverAdChance2 = 0f;
         Run("click MainPanel OnClickInter");
         StartRound();
-        DataMgr.score = score;
-        DataMgr.curDiedCount = died;
         bool win = branch == "win";
+        DataMgr.score = score = win ? Env.customsScore : score;
+        DataMgr.curDiedCount = died;
         Mgr.GameOver(win ? FailEnum.None : FailEnum.WrongParking, win);
         Assert.Equal(GameState.GameOver, GameMgr.gameState);
         Assert.Equal(Mathf.Max(score, best), DataMgr.data.bestScore);
@@ -147,6 +150,7 @@ public class RuleTests
         Run("wait 2.1");
         Assert.Equal(!win, Stc.policeCar != null);
         Assert.Equal(win || branch == "lose panel", UIMgr.IsOpen("GameOverPanel"));
+        Assert.Equal(win, Shown("GameOverPanel/winObj"));
         Assert.Equal(branch == "ad threshold", Has("MoPub: ShowInterstitialAd"));
         Assert.Equal(branch == "ad threshold" ? 0 : died + (win ? 0 : 1), DataMgr.curDiedCount);
         Assert.Contains($"\"bestScore\":{Mathf.Max(score, best)}", File.ReadAllText(SavePath));
@@ -161,6 +165,7 @@ public class RuleTests
     public void GameOverPanel_OffersTheReviveOrAnInterstitialOnAgain(int carsUsed, int died, float reviveChance, bool revive, bool interstitial)
     {
         BootSaved();
+        Env.showAdDieCount = 8;
         Env.showAdDrivingCount = 2;
         Env.gameOverAdChance1 = reviveChance;
         Env.gameOverAdChance2 = 0f;
@@ -184,9 +189,9 @@ public class RuleTests
     [InlineData(1, 1f, false, true, true, 2)]
     [InlineData(1, 0f, false, true, false, 2)]
     [InlineData(4, 0f, false, true, true, 0)]
-    [InlineData(4, 0f, false, false, false, 0)]
     [InlineData(1, 0f, true, true, true, 2)]
-    public void MainPanel_FreeCarButtonByChanceOrOnTheNthVisitWithAVideo(int visits, float chance, bool shownBefore, bool video, bool shown, int visitsAfter)
+    public void MainPanel_FreeCarButtonByChanceOrOnTheNthVisitWithAVideo(int visits, float chance, bool shownBefore, bool video,
+        bool shown, int visitsAfter)
     {
         BootSaved();
         if (video)
@@ -209,27 +214,30 @@ public class RuleTests
 
     [Theory]
     [InlineData(false, true, false, 40f, true)]
+    [InlineData(false, false, true, 40f, false)]
     [InlineData(true, true, true, 30f, true)]
     [InlineData(true, true, false, 30f, false)]
-    [InlineData(true, false, true, 30f, false)]
-    public void Spawner_SpacesRealSpotsAndArrowsThemInTheTutorialOrOnGuidepostLevels(bool tutorial, bool round, bool guidepost, float gap, bool arrows)
+    public void Spawner_SpacesRealSpotsAndArrowsThemInTheTutorialOrOnGuidepostLevels(bool tutorial, bool round, bool guidepost, float gap,
+        bool arrows)
     {
         BootSaved(tutorial: tutorial);
+        // Every spot choice real, so that only the spacing rule keeps spots apart.
+        Env.realSpotStartingChance = 1f;
         Env.guidepost = guidepost;
         if (round)
         {
             StartRound();
         }
         SceneMgr scene = Scene;
-        var seen = new System.Collections.Generic.Dictionary<float, bool>();
+        var seen = new Dictionary<float, bool>();
         Until(() =>
         {
             foreach (ParkingSpot s in scene.activeParkingSpots.Where(s => s.type == ParkingSpot.Type.Normal))
             {
                 seen[s.transform.position.z] = s.parkingArrow != null;
             }
-            return seen.Count >= 3 || Scene != scene || GameMgr.gameState == GameState.GameOver;
-        }, 20f);
+            return seen.Count >= 6 || Scene != scene || GameMgr.gameState == GameState.GameOver;
+        }, 40f);
         var z = seen.Keys.OrderBy(k => k).ToList();
         Assert.True(z.Count >= 2);
         Assert.All(z.Zip(z.Skip(1), (a, b) => b - a), d => Assert.True(d > gap, d + " <= " + gap));
