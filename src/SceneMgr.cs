@@ -347,7 +347,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
                 var ps = SpawnParkingSpot(pos, dir);
                 if ((spawnsParkingSpotAtFirst || (curEnv.guidepost && GameMgr.gameState == GameState.InGame)))
                 {
-                    if (ps != null)
+                    if (ps != null && ps.gameObject.activeSelf)
                     {
                         ps.parkingArrow = Instantiate(ResMgr.instance.prefabs.parkingArrow, ps.transform);
                         // mod is the side sign. It mirrors the arrow's offset (-2·mod, 0, -4) and

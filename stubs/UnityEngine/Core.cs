@@ -187,9 +187,12 @@ namespace UnityEngine
             string dir = Path.GetDirectoryName(full);
             if (Directory.Exists(dir))
             {
-                foreach (var f in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
+                foreach (var f in Directory.GetFiles(dir))
                 {
-                    return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(f) };
+                    if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full))
+                    {
+                        return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(f) };
+                    }
                 }
             }
             return Load<Object>(path);
