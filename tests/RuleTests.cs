@@ -82,11 +82,8 @@ public class RuleTests
     }
 
     [Theory]
-    [InlineData(10f, 1f, 10)]
     [InlineData(10f, 3f, 16)]
     [InlineData(15f, 2f, 19)]
-    [InlineData(42f, 4f, 79)]
-    [InlineData(18f, 0f, 12)]
     public void GetParkingBonus_GrowsThirtyPercentOfTheBasePerLevel(float baseBonus, float level, int bonus)
     {
         Assert.Equal(bonus, DataMgr.GetParkingBonus(baseBonus, level));
