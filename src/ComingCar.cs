@@ -93,8 +93,8 @@ public class ComingCar : Vehicle {
 					
 				} else if (state == State.Crashed || myTransform.position.z < Stc.camera.transform.position.z) {
 					
-					// reset
-					StartCoroutine(RunAgain());
+					// reset, run by the scene manager: hiding this object stops its own coroutines
+					MonoSingleton<SceneMgr>.instance.StartCoroutine(RunAgain());
 				}
 			}
 		}

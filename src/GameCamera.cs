@@ -138,6 +138,7 @@ public class GameCamera : MonoBehaviour {
 		if (shakeCoroutine != null) {
 
 			StopCoroutine(shakeCoroutine);
+			roll = 0f;
 		}
 
 		shakeCoroutine = StartCoroutine(ShakeCoroutine(dir, amount, duration));
@@ -155,7 +156,7 @@ public class GameCamera : MonoBehaviour {
 		}
 		
 		// Roll follows shakeCurve over duration seconds, mirrored for left parks; a new Shake
-		// stops the previous one first.
+		// stops the previous one and levels the roll first.
 		while (t < 1f) {
 			
 			t += Time.deltaTime / duration;

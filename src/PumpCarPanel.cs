@@ -120,6 +120,7 @@ public class PumpCarPanel : UIPanel
         btn_Sure.SetActive(false);
         btn_Ad.SetActive(false);
         showSureBtn = false;
+        bt = 0;
         ShowAdd = false;
         jiantou.SetActive(false);
     }

@@ -221,7 +221,8 @@ public class SceneMgr : MonoSingleton<SceneMgr>
             lastRoadPiece = newpiece;
         }
 
-        // Takes the shortest filler, but the value never rises above its starting 10.
+        // Takes the shortest filler of this level; with none, FillSpace places nothing.
+        smallestFiller = Mathf.Infinity;
         foreach (var spacefiller in spaceFillersPool)
         {
             if (spacefiller.GetSize() < smallestFiller)
@@ -248,10 +249,14 @@ public class SceneMgr : MonoSingleton<SceneMgr>
         {
             var newpiece = SpawnRoadPiece(Vector3.zero);
             // Assumes lastRoadPiece is set, which ReCreateScene does by laying four pieces first.
-            var pos = Vector3.forward * (lastPos + (newpiece.size + lastRoadPiece.size) / 2);
-            newpiece.transform.position = pos;
+            // With every piece of the type in use, none is laid until one is freed.
+            if (newpiece != null)
+            {
+                var pos = Vector3.forward * (lastPos + (newpiece.size + lastRoadPiece.size) / 2);
+                newpiece.transform.position = pos;
 
-            lastRoadPiece = newpiece;
+                lastRoadPiece = newpiece;
+            }
         }
 
         if ((camPos + 100) > lastLSidePos)
@@ -385,6 +390,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
         pos = AdjustPosForObstacle(pos, vModel.vehicleLength, dir);
 
         var realSpot = GetParkingSpot(pos);
+        if (realSpot == null) return null;
         realSpot.type = ParkingSpot.Type.Normal;
         realSpot.parked = false;
         realSpot.name += vModel.carName;
@@ -407,6 +413,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
     private ParkingSpot SpwanIllegalParkingSpot(Vector3 pos, ParkDirection dir)
     {
         var spot = GetNextObstacle(illegalParkingSpotPool.ToArray());
+        if (spot == null) return null;
         Quaternion rot = Quaternion.identity;
 
         var euler = spot.transform.eulerAngles;
@@ -443,6 +450,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
         spot.Create((pos + new Vector3(0, 0, Mathf.Max(0, (spot.GetSize() - DataMgr.parkingSpotSize) / 2))), rot);
 
         var illegalSpot = GetParkingSpot(pos);
+        if (illegalSpot == null) return null;
         illegalSpot.parked = false;
         illegalSpot.name = "ParkingSpot" + spot.name;
 
@@ -515,8 +523,11 @@ public class SceneMgr : MonoSingleton<SceneMgr>
         vt.rotation *= Quaternion.Euler(0, Random.Range(-4f, 4), 0);
 
         var parkingSpot = GetParkingSpot(pos);
-        parkingSpot.type = ParkingSpot.Type.Illegal;
-        parkingSpot.parked = true;
+        if (parkingSpot != null)
+        {
+            parkingSpot.type = ParkingSpot.Type.Illegal;
+            parkingSpot.parked = true;
+        }
 
         switch (dir)
         {
@@ -559,7 +570,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
 
     private ParkingSpot GetParkingSpot(Vector3 position)
     {
-        // Not random: always the first inactive spot in pool order.
+        // Not random: always the first inactive spot in pool order; null when all are in use.
         return GetPooledObject(parkingSpotPool.Cast<GameObj>().ToList(), false, position) as ParkingSpot;
     }
 
@@ -577,6 +588,8 @@ public class SceneMgr : MonoSingleton<SceneMgr>
                 availableItems.Add(item);
             }
         }
+
+        if (availableItems.Count <= 0) return null;
 
         itemToSpawn = availableItems[random ? Random.Range(0, availableItems.Count) : 0];
 

@@ -10,7 +10,7 @@ public class UICameraRect : MonoBehaviour {
 	Canvas canvas = null;
 	
 	void LateUpdate () {
-		if(_camera != null && transform is RectTransform && transform.parent != null || transform.parent is RectTransform) {
+		if(_camera != null && transform is RectTransform && (transform.parent != null || transform.parent is RectTransform)) {
 			if(canvas == null)
 				canvas = GetComponentInParent<Canvas>();
 			

@@ -44,6 +44,9 @@ public class UIPanel : MonoBehaviour {
 
 	public virtual void Back() {
 		Close(true);
+		if (UIMgr.curPanel == this) {
+			UIMgr.curPanel = null;
+		}
 
 		if (previousPanel != null) {
 			previousPanel.Open(true, false);

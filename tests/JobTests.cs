@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
+using Assets.Scripts.Managers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -36,6 +38,10 @@ public class JobTests
     public void MainMenu_ShowsTheLevelAndOpensOptionsGarageFreeCarAndARound()
     {
         BootSaved();
+        // Back with no panel before it closes the menu, which opens again.
+        UIMgr.GetPanel("MainPanel").Back();
+        Assert.NotNull(UIMgr.Open("MainPanel"));
+        Run("wait 0.5");
 
         Assert.Equal(Env.levelName, Text("MainPanel/txt_LevelName"));
         Assert.Equal("Level 1", Text("MainPanel/txt_Level"));
@@ -431,6 +437,29 @@ public class JobTests
         Assert.Empty(Play("OnClickRewardVideo", "MoPub: ShowRewardedVideo", "AppsFlyer: RV_ads_show", "AppsFlyer: RV_impression",
             "AppsFlyer: RV_ReceivedReward", "AppsFlyer: RV_Closed", "AppsFlyer: Load_RV"));
         Assert.Empty(Play("OnClickBanner", "MoPub: ShowBanner YOUR_BANNER_AD_UNIT_ID True", "AppsFlyer: banner_ads_show"));
+
+        // A hidden banner stays hidden when the next one loads, and a poll meanwhile makes no second one.
+        ADManager ads = ADManager.Instance;
+        Log.Clear();
+        ads.MoPubBannerHide();
+        Assert.False(ads.MopubBannerAvailable());
+        Run("wait 0.1");
+        Assert.Single(Log, l => l.StartsWith("MoPub: CreateBanner"));
+        Assert.False(Has("MoPub: ShowBanner YOUR_BANNER_AD_UNIT_ID True"));
+        // A shown banner's callbacks hold for the next one; an expired video is dropped and the next loaded.
+        int clicks = 0;
+        ads.MoPubBannerShow(() => clicks++);
+        ads.MoPubBannerDestroy();
+        Run("wait 0.1");
+        void Raise(string sdkEvent) =>
+            ((System.Action<string>)typeof(MoPubManager).GetField(sdkEvent, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))("unit");
+        Raise("OnAdClickedEvent");
+        Assert.Equal(1, clicks);
+        Assert.True(ads.MopubRewardedVideoAvailable(false));
+        Raise("OnRewardedVideoExpiredEvent");
+        Assert.False(ads.MopubRewardedVideoAvailable(false));
+        Run("wait 0.1");
+        Assert.True(ads.MopubRewardedVideoAvailable(false));
     }
 
     [Fact]
@@ -471,6 +500,12 @@ public class JobTests
         FreeCar();
         Draw();
         Assert.Equal("(x:240.00, y:1035.00, width:600.00, height:450.00)", Ui("PreviewCamera").GetComponent<Camera>().pixelRect.ToString());
+        // On a plain transform under the UI it leaves the camera alone.
+        var plain = new GameObject("plain");
+        plain.transform.SetParent(Ui("PumpCarPanel/result").transform);
+        plain.AddComponent<UICameraRect>()._camera = Ui("PreviewCamera").GetComponent<Camera>();
+        Run("wait 0.1");
+        Assert.False(Has("InvalidCastException"));
         Run("click PumpCarPanel SureBtnClick");
 
         Env.customsScore = 1000;
@@ -500,6 +535,12 @@ public class JobTests
         Assert.NotEqual(0f, Stc.camera.roll);
         Run("wait 1.1");
         Assert.False(ResMgr.instance.parkPerfectFx.gameObject.activeSelf || ResMgr.instance.scoreNumberFx.gameObject.activeSelf);
+        Assert.Equal(0f, Stc.camera.roll);
+        // A shake that cuts into another, the other way, still ends level.
+        Stc.camera.Shake(ParkDirection.Left, 3f, 0.5f);
+        Run("wait 0.2");
+        Stc.camera.Shake(ParkDirection.Right, 3f, 0.5f);
+        Run("wait 0.6");
         Assert.Equal(0f, Stc.camera.roll);
 
         // A park a metre short: the plain park effect.

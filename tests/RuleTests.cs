@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Game;
@@ -240,6 +241,61 @@ public class RuleTests
         Assert.All(z.Zip(z.Skip(1), (a, b) => b - a), d => Assert.True(d > gap, d + " <= " + gap));
         Assert.All(seen.Values, a => Assert.Equal(arrows, a));
         Assert.DoesNotContain(scene.activeParkingSpots, s => s.type == ParkingSpot.Type.Illegal && s.parkingArrow != null);
+    }
+
+    [Fact]
+    public void ComingCar_ComesAgainAfterPassingTheCamera()
+    {
+        BootSaved(2, seed: 2);
+        StartRound();
+        // Each car meets the oncoming car. This one parks in the spot it heads for, and it passes the camera.
+        DataMgr.comingCarChance = 0f;
+        Assert.True(Until(() => Stc.comingCar != null, 20f));
+        ComingCar coming = Stc.comingCar;
+        Player car = Stc.player;
+        Park();
+        Assert.True(Until(() => coming.state == Vehicle.State.Parked && Stc.player == car, 1f));
+        // It comes again after intervalTime, at a spot ahead of the next car.
+        Assert.True(Until(() => Driving, 1f));
+        DataMgr.comingCarChance = 0f;
+        Assert.True(Until(() => coming.state == Vehicle.State.Driving, coming.intervalTime));
+    }
+
+    [Theory]
+    [InlineData(4f, false)]
+    [InlineData(7.5f, true)]
+    public void Spawner_GoesOnWhenEveryPooledSpotOrObstacleIsInUse(float spotSize, bool obstaclesOnly)
+    {
+        // Short slots need more spots than the pool holds; a street of obstacles more obstacles.
+        DataMgr.parkingSpotSize = spotSize;
+        try
+        {
+            BootSaved();
+            if (obstaclesOnly)
+            {
+                Env.IllegalParkingSpotChance = 1f;
+                Env.realSpotStartingChance = 0f;
+                Env.realSpotChanceIncrease = 0f;
+            }
+            Run("wait 20");
+            Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+            Assert.Contains(Scene.activeParkingSpots, s => s.transform.position.z > Stc.camera.transform.position.z + 50f);
+        }
+        finally
+        {
+            DataMgr.parkingSpotSize = 7.5f;
+        }
+    }
+
+    [Fact]
+    public void FillSpace_EndsOnALevelWithNoFillers()
+    {
+        BootSaved();
+        Env.spaceFillers = new IllegalParkingSpot[0];
+        Scene.ReStart();
+        MethodInfo fill = typeof(SceneMgr).GetMethod("FillSpace", BindingFlags.NonPublic | BindingFlags.Instance);
+        var run = System.Threading.Tasks.Task.Run(() => fill.Invoke(Scene, new object[] { Vector3.zero, new Vector3(0f, 0f, 11f), ParkDirection.Left }));
+        Assert.True(run.Wait(5000));
     }
 
     [Theory]

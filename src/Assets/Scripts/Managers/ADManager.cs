@@ -41,6 +41,8 @@ namespace Assets.Scripts.Managers
     private readonly string[] _rewardedRichMediaAdUnits = { };
 
     private bool bMopubBannerAvailable = false;
+    private bool bMopubBannerLoading = false;
+    private bool bMopubBannerHidden = false;
     private bool bMopubInterstitialAvailable = false;
     private bool bMopubRewardedVideoAvailable = false;
 
@@ -149,8 +151,9 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// Returns whether an ad is ready now. With requst true and no ad ready, it also starts a load,
-    /// so the caller can poll and a later call may return true. Always false in the editor.
+    /// Returns whether an ad is ready now. With requst true and no ad ready, it also starts a load
+    /// (a banner only when none is loading), so the caller can poll and a later call may return
+    /// true. Always false in the editor.
     /// </summary>
     public bool MopubBannerAvailable(bool requst = true)
     {
@@ -209,16 +212,17 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// This guard prevents creating a second banner while one is already loaded.
+    /// This guard prevents creating a second banner while one is loading or already loaded.
     /// </summary>
     private void MoPubBannerCreate()
     {
-      if (bMopubBannerAvailable || !isInit)
+      if (bMopubBannerAvailable || bMopubBannerLoading || !isInit)
       {
         return;
       }
 
       Debug.Log("CreateMoPubBanner.");
+      bMopubBannerLoading = true;
       MoPubAndroid.CreateBanner(_bannerAdUnits[0], MoPubBase.AdPosition.BottomCenter);
       AppsFlyerTool.Instance.TrackRichEvent("Load_banner", new Dictionary<string, string>()
       {
@@ -233,6 +237,7 @@ namespace Assets.Scripts.Managers
     public void MoPubBannerShow(CallbackVoid callbackClicked = null, CallbackVoid callbackExpanded = null, CallbackVoid callbackCollapsed = null)
     {
       Debug.Log("ShowMoPubBannerAD.1");
+      bMopubBannerHidden = false;
       if (bMopubBannerAvailable)
       {
         Debug.Log("ShowMoPubBannerAD.2");
@@ -248,11 +253,13 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// Hiding also destroys the banner, and that starts loading a new one.
+    /// Hiding also destroys the banner, and that starts loading a new one, which stays hidden until
+    /// the next Show.
     /// </summary>
     public void MoPubBannerHide()
     {
       Debug.Log("HideMoPubBannerAD.");
+      bMopubBannerHidden = true;
       MoPubAndroid.ShowBanner(_bannerAdUnits[0], false);
       AppsFlyerTool.Instance.TrackRichEvent("Banner_Hide", new Dictionary<string, string>()
       {
@@ -262,7 +269,7 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// Clearing the flag before MoPubBannerCreate is required. While the flag is set,
+    /// Clearing the flags before MoPubBannerCreate is required. While either is set,
     /// MoPubBannerCreate returns early.
     /// </summary>
     public void MoPubBannerDestroy()
@@ -274,17 +281,23 @@ namespace Assets.Scripts.Managers
         {"Banner_Destroy", _bannerAdUnits[0]}
       });
       bMopubBannerAvailable = false;
+      bMopubBannerLoading = false;
       MoPubBannerCreate();
     }
 
     /// <summary>
-    /// A loaded banner is shown at once, so any earlier banner callbacks stay in place.
+    /// A loaded banner is shown at once with the earlier banner callbacks, unless the caller has
+    /// hidden it.
     /// </summary>
     private void OnMoPubBannerLoaded(string adUnitId, float height)
     {
       Debug.Log("OnAdLoadedEvent, adUnitId: " + adUnitId + ", height: " + height);
       bMopubBannerAvailable = true;
-      MoPubBannerShow();
+      bMopubBannerLoading = false;
+      if (!bMopubBannerHidden)
+      {
+        MoPubBannerShow(cbBannerClicked, cbBannerExpanded, cbBannerCollapsed);
+      }
       AppsFlyerTool.Instance.TrackRichEvent("banner_loaded", new Dictionary<string, string>()
         {
           {"banner_loaded", adUnitId}
@@ -302,6 +315,7 @@ namespace Assets.Scripts.Managers
           {"banner_loadfailed", adUnitId}
         });
       bMopubBannerAvailable = false;
+      bMopubBannerLoading = false;
     }
 
     private void OnMoPubBannerClicked(string adUnitId)
@@ -438,8 +452,7 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// The expired flag is not cleared here. MopubInterstitialAvailable can still return true until
-    /// the next Show.
+    /// An expired ad is no longer available, and the next one is requested.
     /// </summary>
     private void OnMoPubInterstitialExpired(string adUnitId)
     {
@@ -449,6 +462,8 @@ namespace Assets.Scripts.Managers
         {
           {"Interstitial_Expired", adUnitId}
         });
+      bMopubInterstitialAvailable = false;
+      MoPubInterstitialRequest();
     }
 
     private void MoPubRewardedVideoRequest()
@@ -515,7 +530,7 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// The available flag is not cleared here, as with the interstitial.
+    /// As with the interstitial, an expired video is no longer available and the next is requested.
     /// </summary>
     private void OnMoPubRewardedVideoExpired(string adUnitId)
     {
@@ -525,6 +540,8 @@ namespace Assets.Scripts.Managers
         {
           {"RV_Expired", adUnitId}
         });
+      bMopubRewardedVideoAvailable = false;
+      MoPubRewardedVideoRequest();
     }
 
     private void OnMoPubRewardedVideoShown(string adUnitId)
