@@ -41,7 +41,6 @@ public class JobTests
         // Back with no panel before it closes the menu, which opens again.
         UIMgr.GetPanel("MainPanel").Back();
         Assert.NotNull(UIMgr.Open("MainPanel"));
-        Run("wait 0.5");
 
         Assert.Equal(Env.levelName, Text("MainPanel/txt_LevelName"));
         Assert.Equal("Level 1", Text("MainPanel/txt_Level"));
