@@ -36,7 +36,7 @@ public class ResMgr : MonoBehaviour
     {
         // Parented under this object so pooled copies stay grouped with the manager and move with
         // it.
-        return (T)Object.Instantiate(original, transform);
+        return Object.Instantiate(original, transform);
     }
 
     void PoolObjects()

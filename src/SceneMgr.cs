@@ -549,7 +549,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
 
         var availableCars = new List<RoadsideVehicle>();
 
-        foreach (var vehicle in roadsideVehiclePool.ToList().Cast<RoadsideVehicle>())
+        foreach (var vehicle in roadsideVehiclePool)
         {
             if (vehicle != null && !vehicle.gameObject.activeSelf)
             {

@@ -21,9 +21,8 @@ public class SecretMenu : MonoBehaviour
         if (clickCount <= clicksNeeded) {
             clickCount += 1;
         } else {
-            string versionPath = Application.persistentDataPath + "/version.txt";
             secretMenu.SetActive(true);
-            versionText.text = (((("Version:\nDate: " + versionInfo.buildDate) + " " + versionInfo.buildTime) + "\nBuild device:" + versionInfo.buildDevice) + "\nBuild number:" + versionInfo.buildCount) + "\nSettings version: " + settingsVersion.ToString();
+            versionText.text = "Version:\nDate: " + versionInfo.buildDate + " " + versionInfo.buildTime + "\nBuild device:" + versionInfo.buildDevice + "\nBuild number:" + versionInfo.buildCount + "\nSettings version: " + settingsVersion.ToString();
         }
     }
     private void Update(){

@@ -151,7 +151,7 @@ public class Vehicle : GameObj
         if (state == State.Crashed)
         {
             state = State.Parked;
-            if (!(model == null))
+            if (model != null)
             {
                 model.boxCollider.enabled = true;
                 model.body.isKinematic = true;
