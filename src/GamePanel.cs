@@ -75,9 +75,9 @@ public class GamePanel : UIPanel
                 Stc.comingCar.enabled = true;
             }
             Stc.player.ParkGuide();
-            StartCoroutine(ShowRelase());
+            StartCoroutine(ShowRelease());
         }
-        // Releasing ends the tutorial; a release can arrive before ShowRelase has finished its
+        // Releasing ends the tutorial; a release can arrive before ShowRelease has finished its
         // delay.
         if (isGuiding && Input.GetMouseButtonUp(0))
         {
@@ -106,7 +106,7 @@ public class GamePanel : UIPanel
         }
     }
 
-    IEnumerator ShowRelase()
+    IEnumerator ShowRelease()
     {
         guide.GetComponent<Image>().color = new Color(0, 0, 0, 0);
         transform.Find("guide/txt_top").gameObject.SetActive(false);
@@ -121,7 +121,7 @@ public class GamePanel : UIPanel
     }
 
     /// <summary>
-    /// Puts back the overlay tint and top text that ShowRelase turned off, so the next tutorial
+    /// Puts back the overlay tint and top text that ShowRelease turned off, so the next tutorial
     /// starts as it did the first time.
     /// </summary>
     void HideGuide()

@@ -71,12 +71,12 @@ public class GaragePanel : UIPanel
             Destroy(item.gameObject);
         }
 
-        CarItem item2;
+        CarItem carItem;
         foreach (var item in MonoSingleton<GameMgr>.instance.cars)
         {
-            item2 = Add2List(item);
-            cars.Add(item2);
-            if (item2.carData != null && item2.carData.inFormation)
+            carItem = Add2List(item);
+            cars.Add(carItem);
+            if (carItem.carData != null && carItem.carData.inFormation)
             {
                 Add2Formation(item);
                 inFormationNum++;
@@ -191,11 +191,11 @@ public class GaragePanel : UIPanel
                 return;
             }
             curTab = (CarRarity)rarity;
-            ChooseItmes(curTab);
+            ChooseItems(curTab);
         }
     }
 
-    private void ChooseItmes(CarRarity rarity)
+    private void ChooseItems(CarRarity rarity)
     {
         CarItem[] items = carsParent.GetComponentsInChildren<CarItem>(true);
         foreach (var item in items)

@@ -368,12 +368,12 @@ public class SceneMgr : MonoSingleton<SceneMgr>
             else
             {
                 spawnParkingSpotChance += curEnv.realSpotChanceIncrease;
-                SpwanIllegalParkingSpot(pos, dir);
+                SpawnIllegalParkingSpot(pos, dir);
             }
         }
         else if (Random.value < curEnv.IllegalParkingSpotChance)
         {
-            SpwanIllegalParkingSpot(pos, dir);
+            SpawnIllegalParkingSpot(pos, dir);
         }
         else
         {
@@ -410,7 +410,7 @@ public class SceneMgr : MonoSingleton<SceneMgr>
         return realSpot;
     }
 
-    private ParkingSpot SpwanIllegalParkingSpot(Vector3 pos, ParkDirection dir)
+    private ParkingSpot SpawnIllegalParkingSpot(Vector3 pos, ParkDirection dir)
     {
         var spot = GetNextObstacle(illegalParkingSpotPool.ToArray());
         if (spot == null) return null;

@@ -79,13 +79,13 @@ public class Vehicle : GameObj
                 return;
             }
             // The torque axis swaps x and z of the push, so a forward hit spins the car sideways.
-            Vector3 vector2 = new Vector3(push.z, 0, push.x) * 100;
+            Vector3 torque = new Vector3(push.z, 0, push.x) * 100;
             model.body.isKinematic = false;
             model.body.interpolation = RigidbodyInterpolation.Interpolate;
             model.body.ResetCenterOfMass();
             model.body.ResetInertiaTensor();
             model.body.velocity = push * 1.5f;
-            model.body.AddTorque(vector2, ForceMode.Impulse);
+            model.body.AddTorque(torque, ForceMode.Impulse);
         }
     }
 

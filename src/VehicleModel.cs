@@ -154,13 +154,13 @@ public class VehicleModel : MonoBehaviour
         if (collision.relativeVelocity.magnitude > 0.5f)
         {
             
-            VehicleModel component = collision.collider.GetComponent<VehicleModel>();
-            if (component != null)
+            VehicleModel otherModel = collision.collider.GetComponent<VehicleModel>();
+            if (otherModel != null)
             {
                 // The sound plays on every hard hit, even when the other car has already crashed.
                 Audio.PlayClipAt(ResMgr.instance.sounds.crash, transform.position, 1f, 1f, true);
-                if(component.owner.state != Vehicle.State.Crashed)
-                    component.owner.Crash(this);
+                if(otherModel.owner.state != Vehicle.State.Crashed)
+                    otherModel.owner.Crash(this);
             }
         }
     }

@@ -151,11 +151,11 @@ namespace Assets.Scripts.Managers
     }
 
     /// <summary>
-    /// Returns whether an ad is ready now. With requst true and no ad ready, it also starts a load
+    /// Returns whether an ad is ready now. With request true and no ad ready, it also starts a load
     /// (a banner only when none is loading), so the caller can poll and a later call may return
     /// true. Always false in the editor.
     /// </summary>
-    public bool MopubBannerAvailable(bool requst = true)
+    public bool MopubBannerAvailable(bool request = true)
     {
       if (Application.isEditor)
       {
@@ -163,7 +163,7 @@ namespace Assets.Scripts.Managers
       }
 
       // Before init no request is made, and this returns false.
-      if (requst && !bMopubBannerAvailable && isInit)
+      if (request && !bMopubBannerAvailable && isInit)
       {
         MoPubBannerCreate();
       }
@@ -171,14 +171,14 @@ namespace Assets.Scripts.Managers
       return bMopubBannerAvailable;
     }
 
-    public bool MopubInterstitialAvailable(bool requst = true)
+    public bool MopubInterstitialAvailable(bool request = true)
     {
       if (Application.isEditor)
       {
         return false;
       }
 
-      if (requst && !bMopubInterstitialAvailable && isInit)
+      if (request && !bMopubInterstitialAvailable && isInit)
       {
         MoPubInterstitialRequest();
       }
@@ -186,14 +186,14 @@ namespace Assets.Scripts.Managers
       return bMopubInterstitialAvailable;
     }
 
-    public bool MopubRewardedVideoAvailable(bool requst = true)
+    public bool MopubRewardedVideoAvailable(bool request = true)
     {
       if (Application.isEditor)
       {
         return false;
       }
 
-      if (requst && !bMopubRewardedVideoAvailable && isInit)
+      if (request && !bMopubRewardedVideoAvailable && isInit)
       {
         MoPubRewardedVideoRequest();
       }
