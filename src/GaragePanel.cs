@@ -31,7 +31,7 @@ public class GaragePanel : UIPanel
 
         // The four lineup slots are created once; Init only empties them, so they are never
         // rebuilt.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < DataMgr.inFormationCount; i++)
         {
             CarItem item = Instantiate(itemTemplate);
             item.transform.SetParent(formation);
