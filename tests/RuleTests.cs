@@ -7,7 +7,7 @@ using Xunit;
 using static Game;
 
 /// <summary>
-/// The rules the jobs rest on, called on the booted game.
+/// The rules that play rests on, called on the booted game.
 /// </summary>
 public class RuleTests
 {

@@ -10,9 +10,9 @@ using Xunit;
 using static Game;
 
 /// <summary>
-/// One test for each job of shared/JOBS.md, played through example/'s scenes as a player does.
+/// One test for each thing a player does in the game, played through example/'s scenes.
 /// </summary>
-public class JobTests
+public class PlayTests
 {
     [Fact]
     public void Boot_OpensTheMenuOnLevelOneWithACarPlayingBehindIt()
